@@ -41,6 +41,7 @@ namespace DraveNor
         bool is_checking_conn = false;
         int update_compo_counter = 0;
         bool is_wireless_updating_way = false;
+        bool is_labels_shifted = false;
 
         bool is_dongle_connected = false;
         bool is_headset_connected = false;
@@ -483,10 +484,11 @@ namespace DraveNor
                 labelStep3.Visible = false;
                 BackgroundImage = Properties.Resources.Carol_firmware_updater_v0_1;
 
-                if (Common.Info.dongle_pid == "0570")
+                if (Common.Info.dongle_pid == "0570" && !is_labels_shifted)
                 {
-                    // This shift is applied on every call. If the comparison runs again after a
-                    // Retry, these labels move up again.
+                    // The shift is applied once, so a comparison after a Retry leaves the labels
+                    // where the first one put them.
+                    is_labels_shifted = true;
                     label_dgl_curr_ver.Location = new Point(label_dgl_curr_ver.Location.X, label_dgl_curr_ver.Location.Y - 30);
                     label_dgl_tgt_ver.Location = new Point(label_dgl_tgt_ver.Location.X, label_dgl_tgt_ver.Location.Y - 30);
                     label_spk_curr_ver.Location = new Point(label_spk_curr_ver.Location.X, label_spk_curr_ver.Location.Y - 30);
@@ -815,9 +817,9 @@ namespace DraveNor
             int nProgress;
             if (regex.IsMatch(progress))
             {
-                // double.Parse uses the current culture, so a decimal separator in the text has to
-                // match the user's locale or the parse throws.
-                double percent = double.Parse(progress);
+                // The text is parsed with the invariant culture, so its "." decimal separator
+                // reads the same in every locale.
+                double percent = double.Parse(progress, System.Globalization.CultureInfo.InvariantCulture);
                 nProgress = (int)percent;
 
                 if (is_wireless_updating_way)

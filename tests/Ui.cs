@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
+using DraveNor.Localization;
 using Ixtelin_Common;
 using Xunit;
 
@@ -22,12 +26,16 @@ namespace DraveNor.Tests
 
         public static string DeviceFile;
 
+        static readonly List<System.Windows.Forms.Timer> answers = new List<System.Windows.Forms.Timer>();
+
         /// <summary>
         /// Loads the settings of App.config (the wireless speaker), lets the test change them, and
         /// plugs the devices of the given device file text.
         /// </summary>
         public static void Setup(string devices, Action<Common.ProductInfo> product = null)
         {
+            answers.ForEach(timer => timer.Stop()); // a failed test's answer must not reach the next one
+            answers.Clear();
             Common.Info = Common.ProductInfo.Load();
             product?.Invoke(Common.Info);
             Common.NextPage = PageIndex.Close;
@@ -77,22 +85,98 @@ namespace DraveNor.Tests
 
         /// <summary>
         /// Answers the next message box with the button of that text, from inside its modal loop.
-        /// The returned function gives the box's caption, or null while none has come.
+        /// The returned function gives the box's message (Mono keeps it in msgbox_text), or null
+        /// while none has come.
         /// </summary>
         public static Func<string> Answer(string button)
         {
-            string caption = null;
+            string message = null;
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (sender, e) =>
             {
                 var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
                 if (box == null) return;
                 timer.Stop();
-                caption = box.Text;
-                box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
+                message = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                var answer = box.Controls.OfType<Button>().FirstOrDefault(b => b.Text == button);
+                if (answer != null) answer.PerformClick();
+                else box.Close();
             };
+            answers.Add(timer);
             timer.Start();
-            return () => caption;
+            return () => message;
+        }
+
+        /// <summary>
+        /// Runs Program.Main, handing its open window to the step every 20 ms, and closes it after
+        /// two minutes. Returns the message of the page that follows, if one does.
+        /// </summary>
+        public static string RunProgram(Action<Form_Main> step)
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            var watch = Stopwatch.StartNew();
+            var timer = new System.Windows.Forms.Timer { Interval = 20 };
+            timer.Tick += (sender, e) =>
+            {
+                var form = Application.OpenForms.OfType<Form_Main>().FirstOrDefault();
+                if (form != null && watch.Elapsed.TotalMinutes > 2) form.Close();
+                else if (form != null) step(form);
+            };
+            var page = Answer("OK");
+            timer.Start();
+            try
+            {
+                Program.Main();
+            }
+            finally
+            {
+                timer.Stop();
+            }
+            return page();
+        }
+
+        /// <summary>
+        /// Presses UPDATE as a person does, a moment after it is offered, then records each new
+        /// value of the bar, up to the one it shows as the window closes, with the flash's own
+        /// progress as the stand-in shows it in the data mapping at that moment.
+        /// </summary>
+        public static Action<Form_Main> Updater(List<(int value, double own)> samples)
+        {
+            IntPtr mapping = ActionsCommandsLib.CreateFileMapping(-1, IntPtr.Zero, ActionsCommandsLib.FileMapProtection.PageReadWrite, 0, 128, "ACTIONS_EXE_HID_DATA_MEMERY");
+            IntPtr progress = ActionsCommandsLib.MapViewOfFile(mapping, ActionsCommandsLib.FileMapAccess.FileMapAllAccess, 0, 0, 0);
+            var offered = new Stopwatch();
+            Form_Main watched = null;
+            Action<Form_Main> record = form =>
+            {
+                int value = Find<CustomProgressBar.CustomProgressBar>(form, "progressBarupdate").Value;
+                if (value != 0 && (samples.Count == 0 || samples[samples.Count - 1].value != value))
+                    samples.Add((value, double.Parse(Marshal.PtrToStringAnsi(progress), CultureInfo.InvariantCulture)));
+            };
+            return form =>
+            {
+                if (form.IsDisposed) return;
+                if (form != watched) form.FormClosing += (sender, e) => record((Form_Main)sender);
+                watched = form;
+                var update = Find<Button>(form, "buttonUpdate");
+                if (!update.Enabled || update.Text != ResourceStr.update) offered.Reset();
+                else if (!offered.IsRunning) offered.Start();
+                else if (offered.ElapsedMilliseconds > 300) update.PerformClick();
+                record(form);
+            };
+        }
+
+        /// <summary>
+        /// Asserts that the bar showed each component's own progress in that component's band, the
+        /// bands in the order given: a value less its own progress scaled to the band's width
+        /// leaves the band's start, within the stand-in's step.
+        /// </summary>
+        public static void AssertBands(List<(int value, double own)> samples, params int[] starts)
+        {
+            var bands = samples.Select(s => starts.Where(start => Math.Abs(s.value - (int)(s.own / starts.Length) - start) <= 2).ToList()).ToList();
+            Assert.All(bands, band => Assert.Single(band));
+            var order = bands.Select(band => band[0]).ToList();
+            Assert.Equal(order.OrderBy(start => start), order);
+            Assert.Equal(starts, order.Distinct());
         }
 
         /// <summary>
