@@ -168,13 +168,14 @@ namespace DraveNor.Tests
         /// <summary>
         /// Asserts that the bar showed each component's own progress in that component's band, the
         /// bands in the order given: a value less its own progress scaled to the band's width
-        /// leaves the band's start, within the stand-in's step.
+        /// leaves the band's start, within two of the stand-in's steps (it may step on while the
+        /// test samples).
         /// </summary>
         public static void AssertBands(List<(int value, double own)> samples, params int[] starts)
         {
-            var bands = samples.Select(s => starts.Where(start => Math.Abs(s.value - (int)(s.own / starts.Length) - start) <= 2).ToList()).ToList();
-            Assert.All(bands, band => Assert.Single(band));
-            var order = bands.Select(band => band[0]).ToList();
+            string seen = "bar@own: " + string.Join(", ", samples.Select(s => s.value + "@" + s.own));
+            var order = samples.Select(s => starts.Where(start => Math.Abs(s.value - (int)(s.own / starts.Length) - start) <= 5).ToList())
+                .Select(band => { Assert.True(band.Count == 1, seen); return band[0]; }).ToList();
             Assert.Equal(order.OrderBy(start => start), order);
             Assert.Equal(starts, order.Distinct());
         }
