@@ -30,7 +30,7 @@ namespace CustomProgressBar
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            int width = IsIndeterminate || maximum <= minimum ? Width : (int)((long)Width * (value - minimum) / (maximum - minimum));
+            int width = IsIndeterminate ? Width : (int)((long)Width * (value - minimum) / (maximum - minimum));
             using (var brush = new SolidBrush(ProgressBarColor)) e.Graphics.FillRectangle(brush, 0, 0, width, Height);
             using (var pen = new Pen(ProgressBarBorderColor)) e.Graphics.DrawRectangle(pen, 0, 0, Width - 1, Height - 1);
         }
