@@ -436,7 +436,7 @@ namespace DraveNor
             if (bVer[0] == 0 && bVer[1] == 0 && bVer[2] == 0) return;
             String sDgVer = String.Format("{0:D}.{1:D}.{2:D}", bVer[0], bVer[1], bVer[2]);
             OnUpdateLabelText(label_dgl_curr_ver, Localization.ResourceStr.dongleversion + sDgVer, 0);
-            labelStep1.ForeColor = Common.lightgray;
+            Invoke(new Action(() => labelStep1.ForeColor = Common.lightgray));
             ActionsCommandsLib.Delay(20);
             //check if speaker connected
             bool bConnected = false;
@@ -448,10 +448,10 @@ namespace DraveNor
             if (!ActionsCommandsLib.GetVersionEx(mDongleHandle, bVer, 4)) return;
             if (bVer[0] == 0 && bVer[1] == 0 && bVer[2] == 0) return;
             String sSpkVer = String.Format("{0:D}.{1:D}.{2:D}", bVer[0], bVer[1], bVer[2]);
-            labelStep2.ForeColor = Common.lightgray;
+            Invoke(new Action(() => labelStep2.ForeColor = Common.lightgray));
             ActionsCommandsLib.Delay(20);
             if (!IsSpeakerInCharging()) return;
-            labelStep3.ForeColor = Common.lightgray;
+            Invoke(new Action(() => labelStep3.ForeColor = Common.lightgray));
 
             Array.Clear(bVer, 0, 4);
             ActionsCommandsLib.Delay(20);

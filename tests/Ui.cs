@@ -39,6 +39,7 @@ namespace DraveNor.Tests
             Common.Info = Common.ProductInfo.Load();
             product?.Invoke(Common.Info);
             Common.NextPage = PageIndex.Close;
+            Control.CheckForIllegalCrossThreadCalls = true; // as .NET does under a debugger: workers leave the controls to the window's thread
             DeviceFile = Path.Combine(Path.GetTempPath(), "ixtelin-devices-" + Guid.NewGuid().ToString("N") + ".txt");
             Plug(devices);
             Environment.SetEnvironmentVariable("IXTELIN_DEVICES", DeviceFile);
