@@ -429,10 +429,12 @@ namespace DraveNor
         {
             ushort ven = Convert.ToUInt16(Common.Info.dongle_vid, 16);
             ushort pid = Convert.ToUInt16(Common.Info.dongle_pid, 16);
-            mDongleHandle = ActionsCommandsLib.OpenDevice(ven, pid, 0);
+            // The handle is opened once and kept across passes; it is opened anew only after the
+            // dongle has stopped answering on it.
+            if (mDongleHandle == IntPtr.Zero) mDongleHandle = ActionsCommandsLib.OpenDevice(ven, pid, 0);
             if (mDongleHandle == IntPtr.Zero) return;
             Byte[] bVer = new byte[4];
-            if (!ActionsCommandsLib.GetDongleVersionEx(mDongleHandle, bVer, 4)) return;
+            if (!ActionsCommandsLib.GetDongleVersionEx(mDongleHandle, bVer, 4)) { mDongleHandle = IntPtr.Zero; return; }
             if (bVer[0] == 0 && bVer[1] == 0 && bVer[2] == 0) return;
             String sDgVer = String.Format("{0:D}.{1:D}.{2:D}", bVer[0], bVer[1], bVer[2]);
             OnUpdateLabelText(label_dgl_curr_ver, Localization.ResourceStr.dongleversion + sDgVer, 0);
