@@ -114,9 +114,10 @@ namespace DraveNor
 
             if (e.GetVidPid() == dongleVidPid)
             {
-                // The dongle event that follows a headset event which completed the pair is
-                // swallowed once. This keeps the version comparison from running twice.
-                if (is_all_devices_connected) { is_all_devices_connected = false; return; }
+                // The dongle arrival that follows a headset event which completed the pair is
+                // swallowed once. This keeps the version comparison from running twice; a removal
+                // still resets the page.
+                if (is_all_devices_connected) { is_all_devices_connected = false; if (e.IsConnected()) return; }
                 if (e.IsConnected())
                 {
                     if (is_checking_conn) return;
