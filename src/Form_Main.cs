@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Drawing;
-using System.Drawing.Design;
 
 using Ixtelin_Common;
 
@@ -78,18 +77,18 @@ namespace DraveNor
             #region memory map
             // Two named 128-byte shared-memory views. The first carries the HID library's status
             // text, and the second carries the progress text read by the timer.
-            m_hMem = Ixtelin_Common.ActionsCommandsLib.CreateFileMapping(-1, System.IntPtr.Zero, Ixtelin_Common.ActionsCommandsLib.FileMapProtection.PageReadWrite,
+            m_hMem = ActionsCommandsLib.CreateFileMapping(-1, IntPtr.Zero, ActionsCommandsLib.FileMapProtection.PageReadWrite,
                 0, 128, "ACTIONS_EXE_HID");
-            if (m_hMem != System.IntPtr.Zero)
+            if (m_hMem != IntPtr.Zero)
             {
-                m_pMem = Ixtelin_Common.ActionsCommandsLib.MapViewOfFile(m_hMem, Ixtelin_Common.ActionsCommandsLib.FileMapAccess.FileMapAllAccess, 0, 0, 0);
+                m_pMem = ActionsCommandsLib.MapViewOfFile(m_hMem, ActionsCommandsLib.FileMapAccess.FileMapAllAccess, 0, 0, 0);
             }
 
-            m_hDataMem = Ixtelin_Common.ActionsCommandsLib.CreateFileMapping(-1, System.IntPtr.Zero, Ixtelin_Common.ActionsCommandsLib.FileMapProtection.PageReadWrite,
+            m_hDataMem = ActionsCommandsLib.CreateFileMapping(-1, IntPtr.Zero, ActionsCommandsLib.FileMapProtection.PageReadWrite,
                 0, 128, "ACTIONS_EXE_HID_DATA_MEMERY");
-            if (m_hDataMem != System.IntPtr.Zero)
+            if (m_hDataMem != IntPtr.Zero)
             {
-                m_pDataMem = Ixtelin_Common.ActionsCommandsLib.MapViewOfFile(m_hDataMem, Ixtelin_Common.ActionsCommandsLib.FileMapAccess.FileMapAllAccess, 0, 0, 0);
+                m_pDataMem = ActionsCommandsLib.MapViewOfFile(m_hDataMem, ActionsCommandsLib.FileMapAccess.FileMapAllAccess, 0, 0, 0);
             }
             #endregion
             CustomizedStepLocation();
