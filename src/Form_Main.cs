@@ -105,7 +105,7 @@ namespace DraveNor
         /// </summary>
         private void DevListener_RaiseDeviceEvent(object sender, DeviceListenerEvent e)
         {
-            string strLog = string.Format("Device Event: Vid={0}-Pid={1}, Connected={2}", e.GetVidPid().GetVID(), e.GetVidPid().GetPID(), e.IsConnected().ToString());
+            string strLog = string.Format("Device Event: Vid={0}-Pid={1}, Connected={2}", e.GetVidPid().GetVID(), e.GetVidPid().GetPID(), e.IsConnected());
             Console.WriteLine(strLog);
             Common._logger.Info(strLog);
 
@@ -248,7 +248,7 @@ namespace DraveNor
                 is_dongle_connected = CheckDongleOrHeadsetConnection(true);
                 is_headset_connected = CheckDongleOrHeadsetConnection(false);
                 if (is_dongle_connected && is_headset_connected) OnComparedHeadsetVersion(mDongleVersion, mDeviceVersion);
-                Common._logger.Info(String.Format("Initialized datas: [Product:{0}, Dongle Conn:{1}-Headset Conn:{2}]", Common.Info.product_name, is_dongle_connected.ToString(), is_headset_connected.ToString()));
+                Common._logger.Info(String.Format("Initialized datas: [Product:{0}, Dongle Conn:{1}-Headset Conn:{2}]", Common.Info.product_name, is_dongle_connected, is_headset_connected));
             }
         }
         /// <summary>
@@ -543,8 +543,7 @@ namespace DraveNor
             byte status = 0;
             Thread.Sleep(20);
             if (!ActionsCommandsLib.GetDeviceChargingStatus(mDongleHandle, ref status)) return false;
-            if (status != 0) return true;
-            return false;
+            return status != 0;
         }
         private bool IsWirelessConnected()
         {
@@ -875,7 +874,7 @@ namespace DraveNor
         private void backgroundWorker_update_result_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
             ActionsCommandsLib.Delay(5000);
-            Common._logger.Info(String.Format("Start checking device reconnection result..."));
+            Common._logger.Info("Start checking device reconnection result...");
             ushort ven = 0;
             ushort pid = 0;
             if (!is_wireless_updating_way && (!is_dg_req_update))
@@ -899,9 +898,8 @@ namespace DraveNor
                 ActionsCommandsLib.Delay(1000);
                 mDongleHandle = ActionsCommandsLib.OpenDevice(ven, pid, 0);
 
-                DateTime nowTime = DateTime.Now;
-                TimeSpan ts = nowTime - startOpenTime;
-                Console.WriteLine("Waiting time: " + ts.TotalSeconds.ToString() + " seconds.");
+                TimeSpan ts = DateTime.Now - startOpenTime;
+                Console.WriteLine("Waiting time: " + ts.TotalSeconds + " seconds.");
                 Common._logger.Info(String.Format("Waiting time: {0:F} seconds.", ts.TotalSeconds));
 
                 // A timeout here sets the result to false but only leaves the first loop; the
@@ -912,13 +910,13 @@ namespace DraveNor
                     break;
                 }
             }
-            Common._logger.Info(String.Format("Result of [Open Device]: {0}", (mDongleHandle != IntPtr.Zero).ToString()));
+            Common._logger.Info(String.Format("Result of [Open Device]: {0}", mDongleHandle != IntPtr.Zero));
             DateTime startCheckTime = DateTime.Now;
             while (true)
             {
                 ActionsCommandsLib.Delay(300);
                 TimeSpan ts = DateTime.Now - startCheckTime;
-                Console.WriteLine("Checking time: " + ts.TotalSeconds.ToString() + " seconds.");
+                Console.WriteLine("Checking time: " + ts.TotalSeconds + " seconds.");
                 Common._logger.Info(String.Format("Checking time: {0:F} seconds.", ts.TotalSeconds));
 
                 // Only this 60 s timeout can end the worker with a false result. The other paths
@@ -1005,7 +1003,7 @@ namespace DraveNor
         private void backgroundWorker_update_result_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             bool bSuccessful = Convert.ToBoolean(e.Result);
-            Common._logger.Info(String.Format("Result of [Check Device Reconnection]: {0}", bSuccessful.ToString()));
+            Common._logger.Info(String.Format("Result of [Check Device Reconnection]: {0}", bSuccessful));
 
             if (!bSuccessful)
             {
