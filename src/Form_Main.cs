@@ -943,11 +943,11 @@ namespace DraveNor
                     if (bVer[0] == 0 && bVer[1] == 0 && bVer[2] == 0 && bVer[3] == 0) continue;
                     String tmpVer = String.Format("{0:D}.{1:D}.{2:D}", bVer[0], bVer[1], bVer[2]);
                     Common._logger.Info(String.Format("Read back version after update: {0}.", tmpVer));
-                    System.Version currVer = new System.Version(Common.Info.dsp_version);
+                    System.Version tgtVer = new System.Version(Common.Info.dsp_version);
                     System.Version checkVer = new System.Version(tmpVer);
                     // Exact equality with the bundled version is required. A device that reports a
                     // newer version than the bundle keeps looping until the 60 s timeout.
-                    if (currVer != checkVer) continue;
+                    if (tgtVer != checkVer) continue;
                     e.Result = true;
                     break;
                 }
@@ -957,9 +957,9 @@ namespace DraveNor
                     if (bVer[0] == 0 && bVer[1] == 0 && bVer[2] == 0 && bVer[3] == 0) continue;
                     String tmpVer = String.Format("{0:D}.{1:D}.{2:D}", bVer[0], bVer[1], bVer[2]);
                     Common._logger.Info(String.Format("Read back version after update: {0}.", tmpVer));
-                    System.Version currVer = new System.Version(Common.Info.speaker_version);
+                    System.Version tgtVer = new System.Version(Common.Info.speaker_version);
                     System.Version checkVer = new System.Version(tmpVer);
-                    if (currVer != checkVer) continue;
+                    if (tgtVer != checkVer) continue;
                     e.Result = true;
                     break;
                 }
@@ -978,13 +978,13 @@ namespace DraveNor
                         if (bVer[0] == 0 && bVer[1] == 0 && bVer[2] == 0 && bVer[3] == 0) continue;
                         String tmpVer = String.Format("{0:D}.{1:D}.{2:D}", bVer[0], bVer[1], bVer[2]);
                         Common._logger.Info(String.Format("Read back version after update: {0}.", tmpVer));
-                        System.Version currVer;
+                        System.Version tgtVer;
                         if (is_wireless_updating_way || is_dg_req_update)
-                            currVer = new System.Version(Common.Info.dongle_version);
+                            tgtVer = new System.Version(Common.Info.dongle_version);
                         else
-                            currVer = new System.Version(Common.Info.speaker_version);
+                            tgtVer = new System.Version(Common.Info.speaker_version);
                         System.Version checkVer = new System.Version(tmpVer);
-                        if (currVer != checkVer) continue;
+                        if (tgtVer != checkVer) continue;
                         break;
                     }
                 }
